@@ -1,0 +1,24 @@
+namespace Leaderboard.Data
+{
+    public class ScoreInfo
+    {
+        public string GamerTag;
+        public int Score;
+        public int Wave; 
+
+        /// <summary>
+        /// XmlSerializer needs a parameterless constructor.
+        /// </summary>
+        public ScoreInfo()
+        {
+        }
+
+        public ScoreInfo(string gametag, int score, int wave)
+        {
+            this.GamerTag = gametag;
+            this.Score = score;
+            this.Wave = wave;
+        }
+
+    }
+}

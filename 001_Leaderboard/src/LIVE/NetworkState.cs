@@ -1,0 +1,10 @@
+namespace Leaderboard.LIVE
+{
+    public enum NetworkState
+    {
+        requestLeaderboard,
+        sendLeaderboard,
+        sendScore,
+        requestUpdateAll
+    }
+}
