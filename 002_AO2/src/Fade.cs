@@ -2,13 +2,11 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using FENVOLOR.Helpers;
-using FENVOLOR.Forms;
-using FENVOLOR.Globals;
-using AO2.Weapons;
+using LGSE.Helpers;
+using LGSE.Forms;
+using LGSE.Globals;
 using AO2.Components;
 using AO2.Effects;
-using AO2.Managers;
 using AO2.Menu;
 
 namespace AO2

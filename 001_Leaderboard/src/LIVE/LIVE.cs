@@ -331,7 +331,7 @@ namespace Leaderboard.LIVE
 
             Info.Write(e.Gamer.Gamertag + " joined session");
 
-            LivePlayer LPlayer = new LivePlayer();
+            AO2.Live.LivePlayer LPlayer = new AO2.Live.LivePlayer();
             e.Gamer.Tag = LPlayer;
 
             foreach (LocalNetworkGamer local in NetworkSession.LocalGamers)
@@ -409,8 +409,8 @@ namespace Leaderboard.LIVE
                 if (!sender.IsLocal)
                 {
                     networkState = (NetworkState)packetReader.ReadByte();
-                    LivePlayer remotePlayer = sender.Tag as LivePlayer;
-                    LivePlayer localPlayer = localGamer.Tag as LivePlayer;
+                    AO2.Live.LivePlayer remotePlayer = sender.Tag as AO2.Live.LivePlayer;
+                    AO2.Live.LivePlayer localPlayer = localGamer.Tag as AO2.Live.LivePlayer;
                     if (remotePlayer == null)
                     {
                         Info.Write("Error with " + localGamer.Gamertag);

@@ -9,8 +9,8 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using AO2.Items;
-using FENVOLOR.Helpers;
-using FENVOLOR.Globals;
+using LGSE.Helpers;
+using LGSE.Globals;
 
 namespace AO2.Avatars
 {

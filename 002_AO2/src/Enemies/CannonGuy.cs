@@ -3,12 +3,12 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
-using FENVOLOR.Forms;
-using FENVOLOR.SoundEngine;
+using LGSE.Forms;
+using LGSE.SoundEngine;
 using AO2.Avatar;
 using AO2.Items;
-using FENVOLOR;
-using FENVOLOR.Helpers;
+using LGSE;
+using LGSE.Helpers;
 
 namespace AO2.Enemies
 {

@@ -9,11 +9,10 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
 using EasyStorage;
-using FENVOLOR.Forms;
-using FENVOLOR.SoundEngine;
-using FENVOLOR.Globals;
-using FENVOLOR.Helpers;
-using AO2.Managers;
+using LGSE.Forms;
+using LGSE.SoundEngine;
+using LGSE.Globals;
+using LGSE.Helpers;
 
 using LeaderboardLive;
 using Microsoft.Xna.Framework.Net;
