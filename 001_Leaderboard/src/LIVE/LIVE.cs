@@ -20,6 +20,7 @@ namespace Leaderboard.LIVE
         public delegate void FiredFindSessionEvent(object sender, bool Success);
         public delegate void FiredReceivedScoreEvent(object sender, Data.ScoreInfo scoreInfo);
         public delegate void FiredReceivedSessionScoreEvent(object sender, Data.ScoreInfo scoreInfo);
+        public delegate void FiredGameStartedEvent(object sender);
         #endregion
         #region Events
         public event FiredSessionCreatedEvent CreateSessionEvent;
@@ -29,6 +30,7 @@ namespace Leaderboard.LIVE
         public event FiredFindSessionEvent SearchCompletedSessionEvent;
         public event FiredReceivedScoreEvent ReceivedScoreInfo;
         public event FiredReceivedSessionScoreEvent ReceivedSessionScoreInfo;
+        public event FiredGameStartedEvent GameStartedEvent;
         #endregion
 
         #region Fields
@@ -105,6 +107,8 @@ namespace Leaderboard.LIVE
             }
             else
             {
+                if (StopTrying)
+                    return;
                 attemptId++;
                 if(AvailableSessions != null)
                 {
@@ -455,7 +459,18 @@ namespace Leaderboard.LIVE
                             scoreInfo.GamerTag = sender.Gamertag;
                             scoreInfo.Score = packetReader.ReadInt32();
                             scoreInfo.Wave = packetReader.ReadInt16();
+                            remotePlayer.Score = scoreInfo.Score;
                             ReceivedSessionScoreInfo(this, scoreInfo);
+                            break;
+                        case NetworkState.gameLoaded:
+                            remotePlayer.hasLoaded = true;
+                            break;
+                        case NetworkState.startGame:
+                            if (!localPlayer.hasStarted)
+                            {
+                                localPlayer.hasStarted = true;
+                                GameStartedEvent(this);
+                            }
                             break;
                     }
                 }
@@ -510,6 +525,40 @@ namespace Leaderboard.LIVE
                         local.SendData(packetWriter, SendDataOptions.Reliable);
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// The host starts both sides once the other gamer has loaded; called every frame, it
+        /// sends only once.
+        /// </summary>
+        public void StartTheGame()
+        {
+            foreach (LocalNetworkGamer local in NetworkSession.LocalGamers)
+            {
+                AO2.Live.LivePlayer localPlayer = local.Tag as AO2.Live.LivePlayer;
+                if (localPlayer.hasStarted)
+                    return;
+                localPlayer.hasStarted = true;
+                packetWriter.Write((byte)NetworkState.startGame);
+                local.SendData(packetWriter, SendDataOptions.Reliable);
+            }
+            GameStartedEvent(this);
+        }
+
+        /// <summary>
+        /// Tells the host that this side has loaded; called every frame, it sends only once.
+        /// </summary>
+        public void SendGameLoadedReady()
+        {
+            foreach (LocalNetworkGamer local in NetworkSession.LocalGamers)
+            {
+                AO2.Live.LivePlayer localPlayer = local.Tag as AO2.Live.LivePlayer;
+                if (localPlayer.hasLoaded)
+                    return;
+                localPlayer.hasLoaded = true;
+                packetWriter.Write((byte)NetworkState.gameLoaded);
+                local.SendData(packetWriter, SendDataOptions.Reliable);
             }
         }
 

@@ -5,6 +5,8 @@ namespace Leaderboard.LIVE
         requestLeaderboard,
         sendLeaderboard,
         sendScore,
-        requestUpdateAll
+        requestUpdateAll,
+        gameLoaded,
+        startGame
     }
 }
