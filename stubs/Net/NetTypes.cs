@@ -41,14 +41,8 @@ namespace Microsoft.Xna.Framework.Net
     /// <summary>A session that answered a Find: its host's gamertag and the port it listens on.</summary>
     public sealed class AvailableNetworkSession
     {
-        internal readonly int Port;
-        public string HostGamertag { get; }
-
-        internal AvailableNetworkSession(int port, string hostGamertag)
-        {
-            Port = port;
-            HostGamertag = hostGamertag;
-        }
+        internal int Port { get; init; }
+        public string HostGamertag { get; internal init; }
     }
 
     public sealed class AvailableNetworkSessionCollection : ReadOnlyCollection<AvailableNetworkSession>, IDisposable
@@ -59,33 +53,24 @@ namespace Microsoft.Xna.Framework.Net
         public void Dispose() { }
     }
 
-    public sealed class GamerJoinedEventArgs : EventArgs
+    public sealed class GamerJoinedEventArgs(NetworkGamer gamer) : EventArgs
     {
-        public NetworkGamer Gamer { get; }
-        internal GamerJoinedEventArgs(NetworkGamer gamer) => Gamer = gamer;
+        public NetworkGamer Gamer { get; } = gamer;
     }
 
-    public sealed class GamerLeftEventArgs : EventArgs
+    public sealed class GamerLeftEventArgs(NetworkGamer gamer) : EventArgs
     {
-        public NetworkGamer Gamer { get; }
-        internal GamerLeftEventArgs(NetworkGamer gamer) => Gamer = gamer;
+        public NetworkGamer Gamer { get; } = gamer;
     }
 
-    public sealed class NetworkSessionEndedEventArgs : EventArgs
+    public sealed class NetworkSessionEndedEventArgs(NetworkSessionEndReason endReason) : EventArgs
     {
-        public NetworkSessionEndReason EndReason { get; }
-        internal NetworkSessionEndedEventArgs(NetworkSessionEndReason endReason) => EndReason = endReason;
+        public NetworkSessionEndReason EndReason { get; } = endReason;
     }
 
-    public sealed class HostChangedEventArgs : EventArgs
+    public sealed class HostChangedEventArgs(NetworkGamer oldHost, NetworkGamer newHost) : EventArgs
     {
-        public NetworkGamer OldHost { get; }
-        public NetworkGamer NewHost { get; }
-
-        internal HostChangedEventArgs(NetworkGamer oldHost, NetworkGamer newHost)
-        {
-            OldHost = oldHost;
-            NewHost = newHost;
-        }
+        public NetworkGamer OldHost { get; } = oldHost;
+        public NetworkGamer NewHost { get; } = newHost;
     }
 }

@@ -14,27 +14,21 @@ using Microsoft.Xna.Framework.GamerServices;
 namespace Microsoft.Xna.Framework.Net
 {
     /// <summary>
-    /// A session lives in the process that created it: the host listens on the first free port of the
-    /// range (settings AO2_NET_ADDRESS, AO2_NET_PORT, AO2_NET_PORTS), Find asks each port of the range,
-    /// and the host relays every message between its members. Messages are length-prefixed frames;
-    /// background threads only queue what the sockets bring, Update handles it and raises the events.
+    /// The host listens on the first free port of the range (AO2_NET_ADDRESS, AO2_NET_PORT, AO2_NET_PORTS),
+    /// Find asks each port, and the host relays all messages (length-prefixed frames). Socket threads only
+    /// queue what arrives; Update handles it and raises the events.
     /// </summary>
     public sealed class NetworkSession : IDisposable
     {
-        enum Kind : byte { Query, Info, Join, Welcome, Refuse, Joined, Left, Data }
+        enum Kind : byte { Query, Info, Join, Welcome, Joined, Left, Data }
 
         /// <summary>One connection and the gamers reached through it.</summary>
         sealed class Link
         {
-            public readonly TcpClient Client;
             public readonly NetworkStream Stream;
             public readonly List<NetworkGamer> Gamers = new List<NetworkGamer>();
 
-            public Link(TcpClient client)
-            {
-                Client = client;
-                Stream = client.GetStream();
-            }
+            public Link(TcpClient client) => Stream = client.GetStream();
 
             /// <summary>Writes a frame; a lost connection is reported by its reading thread instead.</summary>
             public void Send(byte[] frame)
@@ -45,17 +39,16 @@ namespace Microsoft.Xna.Framework.Net
             }
         }
 
-        static readonly IPAddress Address = IPAddress.Parse(Environment.GetEnvironmentVariable("AO2_NET_ADDRESS") ?? "127.0.0.1");
-        static readonly int FirstPort = Setting("AO2_NET_PORT", 47400);
-        static readonly int PortCount = Setting("AO2_NET_PORTS", 8);
+        // The settings, read at each use.
+        static IPAddress Address => IPAddress.Parse(Environment.GetEnvironmentVariable("AO2_NET_ADDRESS") ?? "127.0.0.1");
+        static int FirstPort => Setting("AO2_NET_PORT", 47400);
+        static int PortCount => Setting("AO2_NET_PORTS", 8);
 
-        readonly bool isHost;
-        TcpListener listener;
+        TcpListener listener; // null in a joiner's session
         NetworkSessionType type;
         byte[] properties;
-        int room;
+        int room, nextId;
         volatile int openSlots;
-        int nextId;
         bool disposed;
         readonly Dictionary<int, NetworkGamer> gamers = new Dictionary<int, NetworkGamer>();
         readonly List<LocalNetworkGamer> localGamers = new List<LocalNetworkGamer>();
@@ -77,23 +70,21 @@ namespace Microsoft.Xna.Framework.Net
         /// <summary>Kept as set; the host's leaving ends the session either way.</summary>
         public bool AllowHostMigration { get; set; }
 
-        NetworkSession(bool isHost)
+        NetworkSession()
         {
-            this.isHost = isHost;
             LocalGamers = localGamers.AsReadOnly();
             RemoteGamers = remoteGamers.AsReadOnly();
         }
 
-        #region Create, find, join
         /// <summary>Hosts a session for the first maxLocalGamers signed-in gamers.</summary>
         public static IAsyncResult BeginCreate(NetworkSessionType sessionType, int maxLocalGamers, int maxGamers, int privateGamerSlots,
             NetworkSessionProperties sessionProperties, AsyncCallback callback, object asyncState)
         {
-            var signedIn = SignedIn(maxLocalGamers);
+            var signedIn = Gamer.SignedInGamers.Take(maxLocalGamers).ToList();
             byte[] properties = sessionProperties.ToBytes();
-            return Begin(() =>
+            return Begin(signedIn, () =>
             {
-                var session = new NetworkSession(true) { type = sessionType, properties = properties, room = maxGamers - privateGamerSlots };
+                var session = new NetworkSession { type = sessionType, properties = properties, room = maxGamers - privateGamerSlots };
                 foreach (var gamer in signedIn)
                     session.AddLocal(session.nextId++, gamer);
                 session.Host = session.localGamers[0];
@@ -106,33 +97,29 @@ namespace Microsoft.Xna.Framework.Net
 
         public static NetworkSession EndCreate(IAsyncResult result) => End<NetworkSession>(result);
 
-        /// <summary>Asks every port of the range for a session of this type and properties with room for the gamers.</summary>
+        /// <summary>Asks each port of the range for a session of this type and properties with room for the gamers.</summary>
         public static IAsyncResult BeginFind(NetworkSessionType sessionType, IEnumerable<SignedInGamer> localGamers,
             NetworkSessionProperties searchProperties, AsyncCallback callback, object asyncState)
         {
-            int needed = localGamers.Count();
+            var signedIn = localGamers.ToList();
             byte[] wanted = searchProperties.ToBytes();
-            return Begin(() =>
+            return Begin(signedIn, () =>
             {
                 var found = new List<AvailableNetworkSession>();
-                for (int port = FirstPort; port < FirstPort + PortCount; port++)
+                for (int port = FirstPort, end = port + PortCount; port < end; port++)
                 {
                     using var client = Connect(port);
-                    if (client == null)
-                        continue;
-                    var stream = client.GetStream();
-                    stream.ReadTimeout = 2000;
                     try
                     {
+                        var stream = client?.GetStream() ?? throw new IOException();
+                        stream.ReadTimeout = 2000;
                         stream.Write(Frame(Kind.Query, null));
-                        var r = Reader(ReadFrame(stream));
-                        if (r == null || r.ReadByte() != (byte)Kind.Info || r.ReadByte() != (byte)sessionType || r.ReadInt32() < needed)
-                            continue;
-                        string hostGamertag = r.ReadString();
-                        if (r.ReadBytes(wanted.Length).SequenceEqual(wanted))
-                            found.Add(new AvailableNetworkSession(port, hostGamertag));
+                        var r = new BinaryReader(new MemoryStream(ReadFrame(stream) ?? throw new IOException()));
+                        if (r.ReadByte() == (byte)Kind.Info && r.ReadByte() == (byte)sessionType && r.ReadInt32() >= signedIn.Count
+                            && r.ReadBytes(wanted.Length).SequenceEqual(wanted))
+                            found.Add(new AvailableNetworkSession { Port = port, HostGamertag = r.ReadString() });
                     }
-                    catch (IOException) { }
+                    catch (IOException) { } // no session at this port
                 }
                 return new AvailableNetworkSessionCollection(found);
             }, callback, asyncState);
@@ -143,8 +130,8 @@ namespace Microsoft.Xna.Framework.Net
         /// <summary>Joins a found session with the first signed-in gamer.</summary>
         public static IAsyncResult BeginJoin(AvailableNetworkSession availableSession, AsyncCallback callback, object asyncState)
         {
-            var signedIn = SignedIn(1);
-            return Begin(() =>
+            var signedIn = Gamer.SignedInGamers.Take(1).ToList();
+            return Begin(signedIn, () =>
             {
                 var client = Connect(availableSession.Port) ?? throw new IOException("The session can't be reached.");
                 try
@@ -157,21 +144,17 @@ namespace Microsoft.Xna.Framework.Net
                         foreach (var gamer in signedIn)
                             w.Write(gamer.Gamertag);
                     }));
-                    var r = Reader(ReadFrame(link.Stream));
-                    if (r == null || r.ReadByte() != (byte)Kind.Welcome)
+                    byte[] welcome = ReadFrame(link.Stream);
+                    if (welcome?[0] != (byte)Kind.Welcome)
                         throw new InvalidOperationException("The session is full or has ended.");
                     link.Stream.ReadTimeout = Timeout.Infinite;
 
-                    var session = new NetworkSession(false);
+                    var r = new BinaryReader(new MemoryStream(welcome, 1, welcome.Length - 1));
+                    var session = new NetworkSession();
                     session.links.Add(link);
                     int hostId = r.ReadInt32();
                     for (int n = r.ReadInt32(); n > 0; n--)
-                    {
-                        var gamer = new NetworkGamer(session, r.ReadInt32(), r.ReadString());
-                        session.gamers[gamer.Id] = gamer;
-                        session.unannounced.Add(gamer);
-                        link.Gamers.Add(gamer);
-                    }
+                        session.unannounced.Add(session.AddRemote(link, new NetworkGamer(session, r.ReadInt32(), r.ReadString())));
                     foreach (var gamer in signedIn)
                         session.AddLocal(r.ReadInt32(), gamer);
                     session.Host = session.gamers[hostId];
@@ -187,23 +170,22 @@ namespace Microsoft.Xna.Framework.Net
         }
 
         public static NetworkSession EndJoin(IAsyncResult result) => End<NetworkSession>(result);
-        #endregion
 
-        #region Update, leave
         /// <summary>Handles what arrived since the last call, raising the events on this thread.</summary>
         public void Update()
         {
-            var joined = unannounced.ToList();
-            unannounced.Clear();
-            foreach (var gamer in joined)
+            foreach (var gamer in unannounced.ToList())
+            {
+                unannounced.Remove(gamer);
                 Announce(gamer);
+            }
 
             while (!disposed && incoming.TryDequeue(out var item))
             {
                 if (item.Frame == null)
                     Lost(item.Link);
                 else
-                    Handle(item.Link, Reader(item.Frame));
+                    Handle(item.Link, new BinaryReader(new MemoryStream(item.Frame)));
             }
         }
 
@@ -217,13 +199,11 @@ namespace Microsoft.Xna.Framework.Net
             openSlots = 0;
             listener?.Stop();
             foreach (var link in links)
-                link.Client.Dispose();
+                link.Stream.Dispose();
             while (incoming.TryDequeue(out var item))
-                item.Link.Client.Dispose();
+                item.Link.Stream.Dispose();
         }
-        #endregion
 
-        #region Messages
         internal void Send(LocalNetworkGamer from, NetworkGamer to, byte[] data) => Route(null, from.Id, to?.Id ?? -1, data);
 
         void Handle(Link link, BinaryReader r)
@@ -234,13 +214,10 @@ namespace Microsoft.Xna.Framework.Net
                     Admit(link, Enumerable.Range(0, r.ReadInt32()).Select(_ => r.ReadString()).ToList());
                     break;
                 case Kind.Joined:
-                    var joined = new NetworkGamer(this, r.ReadInt32(), r.ReadString());
-                    gamers[joined.Id] = joined;
-                    link.Gamers.Add(joined);
-                    Announce(joined);
+                    Announce(AddRemote(link, new NetworkGamer(this, r.ReadInt32(), r.ReadString())));
                     break;
                 case Kind.Left:
-                    if (gamers.TryGetValue(r.ReadInt32(), out var left))
+                    if (gamers.Remove(r.ReadInt32(), out var left))
                         Remove(link, left);
                     break;
                 case Kind.Data:
@@ -249,13 +226,12 @@ namespace Microsoft.Xna.Framework.Net
             }
         }
 
-        /// <summary>The host takes in a joiner's gamers if there is room, telling everyone else.</summary>
+        /// <summary>The host takes in a joiner's gamers if there is room (else hangs up), telling everyone else.</summary>
         void Admit(Link link, List<string> gamertags)
         {
             if (gamers.Count + gamertags.Count > room)
             {
-                link.Send(Frame(Kind.Refuse, null));
-                link.Client.Dispose();
+                link.Stream.Dispose();
                 return;
             }
             var joined = gamertags.Select(tag => new NetworkGamer(this, nextId++, tag)).ToList();
@@ -273,10 +249,8 @@ namespace Microsoft.Xna.Framework.Net
             }));
             foreach (var gamer in joined)
             {
-                Broadcast(link, Frame(Kind.Joined, w => { w.Write(gamer.Id); w.Write(gamer.Gamertag); }));
-                gamers[gamer.Id] = gamer;
-                link.Gamers.Add(gamer);
-                Announce(gamer);
+                Forward(link, null, Frame(Kind.Joined, w => { w.Write(gamer.Id); w.Write(gamer.Gamertag); }));
+                Announce(AddRemote(link, gamer));
             }
             links.Add(link);
             openSlots = room - gamers.Count;
@@ -285,21 +259,22 @@ namespace Microsoft.Xna.Framework.Net
         /// <summary>A connection closed: to the host its gamers have left; to the others the session is over.</summary>
         void Lost(Link link)
         {
-            link.Client.Dispose();
-            if (!isHost)
+            link.Stream.Dispose();
+            if (listener == null)
             {
                 SessionState = NetworkSessionState.Ended;
                 SessionEnded?.Invoke(this, new NetworkSessionEndedEventArgs(NetworkSessionEndReason.HostEndedSession));
-                return;
             }
-            if (!links.Remove(link))
-                return;
-            foreach (var gamer in link.Gamers.ToList())
+            else if (links.Remove(link))
             {
-                Broadcast(link, Frame(Kind.Left, w => w.Write(gamer.Id)));
-                Remove(link, gamer);
+                foreach (var gamer in link.Gamers.ToList())
+                {
+                    Forward(link, null, Frame(Kind.Left, w => w.Write(gamer.Id)));
+                    gamers.Remove(gamer.Id);
+                    Remove(link, gamer);
+                }
+                openSlots = room - gamers.Count;
             }
-            openSlots = room - gamers.Count;
         }
 
         /// <summary>Gives data to the local gamers it is for and passes it on through the other links towards the rest.</summary>
@@ -313,19 +288,15 @@ namespace Microsoft.Xna.Framework.Net
                 if (target == null || target == local)
                     local.Inbox.Enqueue((data, sender));
             }
-            byte[] frame = null;
-            foreach (var link in links)
-            {
-                if (link != origin && (target == null || link.Gamers.Contains(target)))
-                    link.Send(frame ??= Frame(Kind.Data, w => { w.Write(from); w.Write(to); w.Write(data); }));
-            }
+            Forward(origin, target, Frame(Kind.Data, w => { w.Write(from); w.Write(to); w.Write(data); }));
         }
 
-        void Broadcast(Link except, byte[] frame)
+        /// <summary>Sends through every link but one, or only the one that reaches target.</summary>
+        void Forward(Link except, NetworkGamer target, byte[] frame)
         {
             foreach (var link in links)
             {
-                if (link != except)
+                if (link != except && (target == null || link.Gamers.Contains(target)))
                     link.Send(frame);
             }
         }
@@ -338,6 +309,13 @@ namespace Microsoft.Xna.Framework.Net
             unannounced.Add(gamer);
         }
 
+        NetworkGamer AddRemote(Link link, NetworkGamer gamer)
+        {
+            gamers[gamer.Id] = gamer;
+            link.Gamers.Add(gamer);
+            return gamer;
+        }
+
         void Announce(NetworkGamer gamer)
         {
             if (!gamer.IsLocal)
@@ -347,14 +325,11 @@ namespace Microsoft.Xna.Framework.Net
 
         void Remove(Link link, NetworkGamer gamer)
         {
-            gamers.Remove(gamer.Id);
             link.Gamers.Remove(gamer);
             remoteGamers.Remove(gamer);
             GamerLeft?.Invoke(this, new GamerLeftEventArgs(gamer));
         }
-        #endregion
 
-        #region Sockets
         /// <summary>The host's listening thread: each connection is served on a thread of its own.</summary>
         void Accept()
         {
@@ -388,8 +363,8 @@ namespace Microsoft.Xna.Framework.Net
                 {
                     w.Write((byte)type);
                     w.Write(openSlots);
-                    w.Write(Host.Gamertag);
                     w.Write(properties);
+                    w.Write(Host.Gamertag);
                 }));
             }
             client.Dispose();
@@ -409,27 +384,19 @@ namespace Microsoft.Xna.Framework.Net
 
         static TcpListener Listen()
         {
-            for (int port = FirstPort; port < FirstPort + PortCount; port++)
+            for (int port = FirstPort, end = port + PortCount; port < end; port++)
             {
                 var listener = new TcpListener(Address, port);
-                try
-                {
-                    listener.Start();
-                    return listener;
-                }
+                try { listener.Start(); return listener; }
                 catch (SocketException) { }
             }
-            throw new IOException("No free port from " + FirstPort + " to " + (FirstPort + PortCount - 1) + ".");
+            throw new IOException("No free port in the range from " + FirstPort + ".");
         }
 
         static TcpClient Connect(int port)
         {
             var client = new TcpClient { NoDelay = true };
-            try
-            {
-                if (client.ConnectAsync(Address, port).Wait(2000))
-                    return client;
-            }
+            try { if (client.ConnectAsync(Address, port).Wait(2000)) return client; }
             catch (AggregateException) { }
             client.Dispose();
             return null;
@@ -442,7 +409,6 @@ namespace Microsoft.Xna.Framework.Net
             writer.Write(0);
             writer.Write((byte)kind);
             body?.Invoke(writer);
-            writer.Flush();
             byte[] frame = stream.ToArray();
             BitConverter.TryWriteBytes(frame, frame.Length - 4);
             return frame;
@@ -459,24 +425,15 @@ namespace Microsoft.Xna.Framework.Net
             return frame;
         }
 
-        static BinaryReader Reader(byte[] frame) => frame == null ? null : new BinaryReader(new MemoryStream(frame));
-        #endregion
-
-        #region Helpers
         static int Setting(string name, int fallback) => int.TryParse(Environment.GetEnvironmentVariable(name), out int value) ? value : fallback;
 
         static void Run(ThreadStart body) => new Thread(body) { IsBackground = true }.Start();
 
-        /// <summary>The local gamers of a new session: the first signed in, chosen when it is asked for.</summary>
-        static List<SignedInGamer> SignedIn(int count)
+        /// <summary>Runs work on a task (an IAsyncResult) for the gamers chosen at the call, failing if there are none.</summary>
+        static IAsyncResult Begin<T>(List<SignedInGamer> signedIn, Func<T> work, AsyncCallback callback, object asyncState)
         {
-            var signedIn = Gamer.SignedInGamers.Take(count).ToList();
-            return signedIn.Count > 0 ? signedIn : throw new InvalidOperationException("No gamer is signed in.");
-        }
-
-        static IAsyncResult Begin<T>(Func<T> work, AsyncCallback callback, object asyncState)
-        {
-            var task = Task.Factory.StartNew(_ => work(), asyncState, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default);
+            var task = Task.Factory.StartNew(_ => signedIn.Count > 0 ? work() : throw new InvalidOperationException("No gamer is signed in."),
+                asyncState, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default);
             if (callback != null)
                 task.ContinueWith(t => callback(t));
             return task;
@@ -484,6 +441,5 @@ namespace Microsoft.Xna.Framework.Net
 
         /// <summary>The operation's result, or its failure thrown as it was.</summary>
         static T End<T>(IAsyncResult result) => ((Task<T>)result).GetAwaiter().GetResult();
-        #endregion
     }
 }
