@@ -38,7 +38,7 @@ namespace AO2.Avatar
             AvatarAnimationPreset.Stand0,
             AvatarAnimationPreset.Stand1,
             AvatarAnimationPreset.Stand2,
-            AvatarAnimationPreset.MaleCry,
+            AvatarAnimationPreset.MaleSurprised,
             AvatarAnimationPreset.MaleAngry,
             AvatarAnimationPreset.Stand4,
             AvatarAnimationPreset.Stand5,
