@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.IO;
 
 namespace Microsoft.Xna.Framework.Net
 {
@@ -25,17 +24,8 @@ namespace Microsoft.Xna.Framework.Net
             set => values[index] = value;
         }
 
-        internal byte[] ToBytes()
-        {
-            var stream = new MemoryStream();
-            var writer = new BinaryWriter(stream);
-            foreach (int? value in values)
-            {
-                writer.Write(value.HasValue);
-                writer.Write(value ?? 0);
-            }
-            return stream.ToArray();
-        }
+        /// <summary>The values as text, which Find compares.</summary>
+        internal string Key => string.Join(",", values);
     }
 
     /// <summary>A session that answered a Find: its host's gamertag and the port it listens on.</summary>

@@ -30,7 +30,7 @@ namespace Microsoft.Xna.Framework.Net
 
             public Link(TcpClient client) => Stream = client.GetStream();
 
-            /// <summary>Writes a frame; a lost connection is reported by its reading thread instead.</summary>
+            /// <summary>Writes a frame; a lost connection is reported by its reader.</summary>
             public void Send(byte[] frame)
             {
                 try { Stream.Write(frame); }
@@ -46,7 +46,7 @@ namespace Microsoft.Xna.Framework.Net
 
         TcpListener listener; // null in a joiner's session
         NetworkSessionType type;
-        byte[] properties;
+        string properties;
         int room, nextId;
         volatile int openSlots;
         bool disposed;
@@ -81,7 +81,7 @@ namespace Microsoft.Xna.Framework.Net
             NetworkSessionProperties sessionProperties, AsyncCallback callback, object asyncState)
         {
             var signedIn = Gamer.SignedInGamers.Take(maxLocalGamers).ToList();
-            byte[] properties = sessionProperties.ToBytes();
+            string properties = sessionProperties.Key;
             return Begin(signedIn, () =>
             {
                 var session = new NetworkSession { type = sessionType, properties = properties, room = maxGamers - privateGamerSlots };
@@ -97,12 +97,12 @@ namespace Microsoft.Xna.Framework.Net
 
         public static NetworkSession EndCreate(IAsyncResult result) => End<NetworkSession>(result);
 
-        /// <summary>Asks each port of the range for a session of this type and properties with room for the gamers.</summary>
+        /// <summary>Asks each port for a session of this type and properties with room for the gamers.</summary>
         public static IAsyncResult BeginFind(NetworkSessionType sessionType, IEnumerable<SignedInGamer> localGamers,
             NetworkSessionProperties searchProperties, AsyncCallback callback, object asyncState)
         {
             var signedIn = localGamers.ToList();
-            byte[] wanted = searchProperties.ToBytes();
+            string wanted = searchProperties.Key;
             return Begin(signedIn, () =>
             {
                 var found = new List<AvailableNetworkSession>();
@@ -116,7 +116,7 @@ namespace Microsoft.Xna.Framework.Net
                         stream.Write(Frame(Kind.Query, null));
                         var r = new BinaryReader(new MemoryStream(ReadFrame(stream) ?? throw new IOException()));
                         if (r.ReadByte() == (byte)Kind.Info && r.ReadByte() == (byte)sessionType && r.ReadInt32() >= signedIn.Count
-                            && r.ReadBytes(wanted.Length).SequenceEqual(wanted))
+                            && r.ReadString() == wanted)
                             found.Add(new AvailableNetworkSession { Port = port, HostGamertag = r.ReadString() });
                     }
                     catch (IOException) { } // no session at this port
@@ -217,7 +217,7 @@ namespace Microsoft.Xna.Framework.Net
                     Announce(AddRemote(link, new NetworkGamer(this, r.ReadInt32(), r.ReadString())));
                     break;
                 case Kind.Left:
-                    if (gamers.Remove(r.ReadInt32(), out var left))
+                    if (gamers.TryGetValue(r.ReadInt32(), out var left))
                         Remove(link, left);
                     break;
                 case Kind.Data:
@@ -226,7 +226,7 @@ namespace Microsoft.Xna.Framework.Net
             }
         }
 
-        /// <summary>The host takes in a joiner's gamers if there is room (else hangs up), telling everyone else.</summary>
+        /// <summary>The host takes a joiner's gamers in if there is room (else hangs up) and tells the others.</summary>
         void Admit(Link link, List<string> gamertags)
         {
             if (gamers.Count + gamertags.Count > room)
@@ -270,14 +270,13 @@ namespace Microsoft.Xna.Framework.Net
                 foreach (var gamer in link.Gamers.ToList())
                 {
                     Forward(link, null, Frame(Kind.Left, w => w.Write(gamer.Id)));
-                    gamers.Remove(gamer.Id);
                     Remove(link, gamer);
                 }
                 openSlots = room - gamers.Count;
             }
         }
 
-        /// <summary>Gives data to the local gamers it is for and passes it on through the other links towards the rest.</summary>
+        /// <summary>Gives data to the local gamers it is for and forwards it towards the others.</summary>
         void Route(Link origin, int from, int to, byte[] data)
         {
             NetworkGamer target = null;
@@ -325,6 +324,7 @@ namespace Microsoft.Xna.Framework.Net
 
         void Remove(Link link, NetworkGamer gamer)
         {
+            gamers.Remove(gamer.Id);
             link.Gamers.Remove(gamer);
             remoteGamers.Remove(gamer);
             GamerLeft?.Invoke(this, new GamerLeftEventArgs(gamer));
@@ -429,7 +429,7 @@ namespace Microsoft.Xna.Framework.Net
 
         static void Run(ThreadStart body) => new Thread(body) { IsBackground = true }.Start();
 
-        /// <summary>Runs work on a task (an IAsyncResult) for the gamers chosen at the call, failing if there are none.</summary>
+        /// <summary>Runs work on a task (an IAsyncResult), failing if no gamer was signed in at the call.</summary>
         static IAsyncResult Begin<T>(List<SignedInGamer> signedIn, Func<T> work, AsyncCallback callback, object asyncState)
         {
             var task = Task.Factory.StartNew(_ => signedIn.Count > 0 ? work() : throw new InvalidOperationException("No gamer is signed in."),
