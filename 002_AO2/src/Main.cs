@@ -154,6 +154,9 @@ namespace AO2
                     break;
                 case GameState.ReturnToMenu:
                     SaveScoreboard();
+                    // Back to the menu view that sign-in set.
+                    Camera.Animation.Clear();
+                    Camera.Place(new Vector3(0.5367695f, -2.007785f, -3.656758f), new Vector3(0.003240099f, -0.04539102f, -0.9989641f), new Vector3(0, -1, 0));
                     if (isLiveGame)
                     {
                         isLiveGame = false;

@@ -27,7 +27,10 @@ namespace LGSE.Globals
             }
         }
 
-        /// <summary>Enter Start, Escape Back, A B X Y, arrows the DPad and left stick, Space the right trigger.</summary>
+        /// <summary>
+        /// Enter Start, Escape Back, A B X Y, arrows the DPad, Left and Right the left stick too (Up
+        /// and Down only the DPad, so screens that read both move once), Space the right trigger.
+        /// </summary>
         static GamePadState KeyboardPad(KeyboardState keys)
         {
             Buttons buttons = 0;
@@ -38,8 +41,8 @@ namespace LGSE.Globals
             if (keys.IsKeyDown(Keys.B)) { buttons |= Buttons.B; }
             if (keys.IsKeyDown(Keys.X)) { buttons |= Buttons.X; }
             if (keys.IsKeyDown(Keys.Y)) { buttons |= Buttons.Y; }
-            if (keys.IsKeyDown(Keys.Up)) { buttons |= Buttons.DPadUp; stick.Y += 1; }
-            if (keys.IsKeyDown(Keys.Down)) { buttons |= Buttons.DPadDown; stick.Y -= 1; }
+            if (keys.IsKeyDown(Keys.Up)) { buttons |= Buttons.DPadUp; }
+            if (keys.IsKeyDown(Keys.Down)) { buttons |= Buttons.DPadDown; }
             if (keys.IsKeyDown(Keys.Left)) { buttons |= Buttons.DPadLeft; stick.X -= 1; }
             if (keys.IsKeyDown(Keys.Right)) { buttons |= Buttons.DPadRight; stick.X += 1; }
             float trigger = keys.IsKeyDown(Keys.Space) ? 1 : 0;

@@ -238,7 +238,7 @@ namespace AO2.Enemies
 
         public void Draw2D(GameTime gameTime, SpriteBatch spriteBatch)
         {
-            if (fadeScoreUp.TransitionPosition < 1f && isHit)
+            if (fadeScoreUp.TransitionPosition <= 1f && isHit)
             {
                 Vector3 widthHeight = GameHelper.Project(HitPointsPosition, Main.Graphics.GraphicsDevice.Viewport, Main.Camera.ProjectionMatrix, Main.Camera.ViewMatrix, Matrix.Identity);
                 strPoints.Remove(0, strPoints.Length);
@@ -250,10 +250,10 @@ namespace AO2.Enemies
                 byte a = (byte)MathHelper.Lerp(255f, 0f, fadeScoreUp.TransitionPosition);
 
                 spriteBatch.DrawString(font, strPoints, new Vector2(widthHeight.X - (font.MeasureString(strPoints).X / 2), widthHeight.Y - 50f - fadeScoreUp.TransitionPosition * 30f),
-                           new Color(0, 0, 0, a));
+                           new Color(0, 0, 0, (int)a));
 
                 spriteBatch.DrawString(font, strPoints, new Vector2(widthHeight.X - (font.MeasureString(strPoints).X / 2), widthHeight.Y - 50f - fadeScoreUp.TransitionPosition * 30f) + new Vector2(1f),
-                           new Color(255, 230, 5, a));
+                           new Color(255, 230, 5, (int)a));
 
                 // When the pop-up finishes, Points is cleared so the next hit shows only its own
                 // value.
