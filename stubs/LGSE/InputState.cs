@@ -11,6 +11,8 @@ namespace LGSE.Globals
         public static readonly GamePadState[] LastGamePadStates = new GamePadState[4];
         public static readonly KeyboardState[] CurrentKeyboardStates = new KeyboardState[4];
         public static readonly KeyboardState[] LastKeyboardStates = new KeyboardState[4];
+        /// <summary>Where the keyboard is read; a test may press keys through it.</summary>
+        internal static System.Func<KeyboardState> ReadKeyboard = Keyboard.GetState;
 
         public static void Update()
         {
@@ -20,7 +22,7 @@ namespace LGSE.Globals
                 LastKeyboardStates[i] = CurrentKeyboardStates[i];
                 CurrentGamePadStates[i] = GamePad.GetState((PlayerIndex)i);
             }
-            CurrentKeyboardStates[0] = Keyboard.GetState();
+            CurrentKeyboardStates[0] = ReadKeyboard();
             if (!CurrentGamePadStates[0].IsConnected)
             {
                 CurrentGamePadStates[0] = KeyboardPad(CurrentKeyboardStates[0]);
