@@ -24,8 +24,7 @@ namespace AO2.Tests
         {
             if (game == null)
             {
-                game = new Main();
-                ((IGraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
+                game = TestGame.Game;
                 GameHelper.ControllingPlayer = PlayerIndex.One;
                 Guide.ShowSignIn(1, false);
                 gameplay = new Gameplay(game);
@@ -187,9 +186,10 @@ namespace AO2.Tests
 
             string gamertag = Gamer.SignedInGamers[PlayerIndex.One].Gamertag;
             var scoreboard = Main.LeaderboardLive.Scoreboard;
-            Assert.Contains(scoreboard.LeaderboardScores, s => s.GamerTag == gamertag && s.Score == 987654 && s.Wave == 7);
+            Assert.Contains(scoreboard.LeaderboardScores, s => s.GamerTag == gamertag && s.Score == 987654);
             Assert.Contains(scoreboard.SessionBest, s => s.GamerTag == gamertag && s.Score == 987654);
             Assert.Equal(987654, scoreboard.PersonalBest.Score);
+            Assert.Equal(7, scoreboard.PersonalBest.Wave);
             Assert.True(Main.Fade.FadeToNewScene);
             Assert.Equal(Main.GameState.ReturnToMenu, Main.Fade.nextScene);
 

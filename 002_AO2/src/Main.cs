@@ -139,6 +139,7 @@ namespace AO2
                     inLobby = false;
                     sessionMenu.isEnabled = false;
                     mainMenu.isEnabled = false;
+                    mainMenu.selectedIndex = 0;
                     startMenu.Reset();
                     break;
                 case GameState.MainMenu:
