@@ -117,8 +117,8 @@ namespace Microsoft.Xna.Framework.GamerServices
 
     public enum AvatarAnimationPreset
     {
-        Celebrate, Clap, Stand0, Stand1, Stand2, Stand3, Stand4, Stand5, Stand6, Stand7, Wave,
-        MaleIdleLookAround, MaleIdleShiftWeight, MaleIdleStretch, MaleAngry, MaleLaugh, MaleSurprised
+        Stand0, Stand1, Stand2, Stand3, Stand4, Stand5, Wave, MaleIdleLookAround, MaleIdleShiftWeight, MaleAngry,
+        MaleSurprised
     }
 
     /// <summary>A preset played as a gentle sway of the upper back over its length.</summary>
