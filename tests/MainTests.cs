@@ -45,8 +45,9 @@ namespace AO2.Tests
         public void MoreGamesOpensAndBGoesBack()
         {
             ToMainMenu();
-            Press(Keys.Down);
-            Press(Keys.Down);
+            // Up from Play wraps round to Exit, then on to More Games.
+            Press(Keys.Up);
+            Press(Keys.Up);
             Press(Keys.A);
             Until(() => Main.gameState == Main.GameState.GamesMenu);
             Press(Keys.B);
@@ -67,9 +68,9 @@ namespace AO2.Tests
             Until(() => Main.Fade.FadeToNewScene, () => Press(Keys.A));
             Until(() => Main.gameState == Main.GameState.Gameplay);
 
+            // Paused, Up from Continue wraps round to Exit.
             Press(Keys.Enter);
-            Press(Keys.Down);
-            Press(Keys.Down);
+            Press(Keys.Up);
             Press(Keys.A);
             Until(() => Main.gameState == Main.GameState.MainMenu);
             Assert.True(File.Exists(Path.Combine(SaveDir, "Scoreboard", "Tester.xml")));

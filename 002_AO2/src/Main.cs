@@ -100,6 +100,8 @@ namespace AO2
                 live.PlayerJoinedSessionEvent += Live_PlayerJoinedSessionEvent;
                 live.PlayerLeftSessionEvent += Live_PlayerLeftSessionEvent;
             }
+            LeaderboardLive.ReceivedScoreInfo += (sender, score) =>
+                LGSE.Info.Write("Score received: " + score.GamerTag + " " + score.Score + " (wave " + score.Wave + ")");
             Live.SearchCompletedSessionEvent += Live_SearchCompletedSessionEvent;
             Live.CreateSessionEvent += Live_CreateSessionEvent;
             Live.JoinSessionEvent += Live_JoinSessionEvent;
