@@ -135,14 +135,18 @@ namespace AO2.Avatar
                 upper.Update(gameTime.ElapsedGameTime, loopUpper);
 
                 if (isUpperBody == null)
-                    isUpperBody = FindUpperBody(avatarRenderer.ParentBones);
+                {
+                    isUpperBody = new bool[AvatarRenderer.BoneCount];
+                    foreach (int bone in PlayerAvatar.FindInfluencedBones(AvatarBone.BackUpper, avatarRenderer.ParentBones))
+                        isUpperBody[bone] = true;
+                }
 
                 ReadOnlyCollection<Matrix> lowerBones = lower.BoneTransforms;
                 ReadOnlyCollection<Matrix> upperBones = upper.BoneTransforms;
                 for (int i = 0; i < bones.Length; i++)
                     bones[i] = isUpperBody[i] ? upperBones[i] : lowerBones[i];
 
-                BonesToWorldSpace(avatarRenderer, bones, bonesWorldSpace);
+                PlayerAvatar.BonesToWorldSpace(avatarRenderer, bones, bonesWorldSpace);
             }
 
             base.Update(gameTime);
@@ -152,34 +156,6 @@ namespace AO2.Avatar
         {
             avatarRenderer.Draw(bones, expression);
             base.Draw(gameTime, spriteBatch);
-        }
-
-        /// <summary>
-        /// Marks the upper back bone and its descendants; parents come before their children.
-        /// </summary>
-        private static bool[] FindUpperBody(IList<int> parentBones)
-        {
-            bool[] upperBody = new bool[parentBones.Count];
-            upperBody[(int)AvatarBone.BackUpper] = true;
-            for (int i = (int)AvatarBone.BackUpper + 1; i < parentBones.Count; i++)
-                upperBody[i] = parentBones[i] != -1 && upperBody[parentBones[i]];
-            return upperBody;
-        }
-
-        /// <summary>
-        /// Turns the bones' local transforms into world matrices, each parent's before its
-        /// children's.
-        /// </summary>
-        private static void BonesToWorldSpace(AvatarRenderer renderer, IList<Matrix> bones, List<Matrix> boneToUpdate)
-        {
-            IList<Matrix> bindPose = renderer.BindPose;
-            IList<int> parentBones = renderer.ParentBones;
-
-            for (int bone = 0; bone < AvatarRenderer.BoneCount; bone++)
-            {
-                Matrix parent = parentBones[bone] != -1 ? boneToUpdate[parentBones[bone]] : renderer.World;
-                boneToUpdate[bone] = Matrix.Multiply(Matrix.Multiply(bones[bone], bindPose[bone]), parent);
-            }
         }
     }
 }

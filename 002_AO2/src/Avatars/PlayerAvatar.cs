@@ -309,7 +309,7 @@ namespace AO2.Avatars
             }
         }
 
-        private static void BonesToWorldSpace(AvatarRenderer renderer, IList<Matrix> bones, List<Matrix> boneToUpdate)
+        internal static void BonesToWorldSpace(AvatarRenderer renderer, IList<Matrix> bones, List<Matrix> boneToUpdate)
         {
             IList<Matrix> bindPose = renderer.BindPose;
             IList<int> parentBones = renderer.ParentBones;
@@ -335,7 +335,7 @@ namespace AO2.Avatars
         /// child comes after its parent. For example, if bone 6 has parent 5 and bone 7 has parent
         /// 6, starting at 5 yields 5, 6 and 7.
         /// </summary>
-        private List<int> FindInfluencedBones(AvatarBone avatarBone, ReadOnlyCollection<int> parentBones)
+        internal static List<int> FindInfluencedBones(AvatarBone avatarBone, ReadOnlyCollection<int> parentBones)
         {
             List<int> influenced = new List<int>();
 
