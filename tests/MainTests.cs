@@ -88,6 +88,11 @@ namespace AO2.Tests
             Press(Keys.A);
             Until(() => Main.Live.AvailableSessions != null);
 
+            // With no session found, A starts no new search: the last search's result stays.
+            AvailableNetworkSessionCollection found = Main.Live.AvailableSessions;
+            Press(Keys.A);
+            Assert.Same(found, Main.Live.AvailableSessions);
+
             Press(Keys.Y);
             Assert.True(Main.MessageBoxManager.isMessageDisplayed);
             Press(Keys.A);

@@ -69,11 +69,11 @@ namespace AO2.Menu
         private void joinSession_ClickEnd(object sender, Microsoft.Xna.Framework.PlayerIndex playerIndex)
         {
             isEnabled = false;
-            // A joins the first session the last search found; with none, it searches again.
+            // A joins the first session the last search found; with none, the lobby stays open.
             if (Main.Live.AvailableSessions != null && Main.Live.AvailableSessions.Count > 0)
                 Main.Live.JoinSession(Main.Live.AvailableSessions[0]);
             else
-                Main.Live.SearchForSession();
+                isEnabled = true;
         }
 
         private void createSession_ClickEnd(object sender, Microsoft.Xna.Framework.PlayerIndex playerIndex)
