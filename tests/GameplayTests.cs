@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using LGSE.Globals;
 using LGSE.Helpers;
+using AO2.Avatars;
 using AO2.Enemies;
+using CustomAvatarAnimation;
 using Xunit;
 
 namespace AO2.Tests
@@ -256,6 +259,28 @@ namespace AO2.Tests
             Enemy again = Place<Enemy>(0, -10);
             Run(0.5f);
             Assert.True(again.Position.Z > -10);
+        }
+
+        /// <summary>
+        /// PlayerAvatar advances only the animation itself, so the blend follows the new animation's
+        /// own clock: part-way it lies between the poses, then it stays on the new one, wraps and all.
+        /// </summary>
+        [Fact]
+        public void Blend_into_a_new_animation_runs_on_its_clock_and_stays_done()
+        {
+            Matrix raised = Matrix.CreateTranslation(0, 1, 0);
+            var still = new CustomAvatarAnimationPlayer("Still", TimeSpan.FromSeconds(1), new List<Keyframe>(), new List<ExpressionKeyframe>());
+            var moved = new CustomAvatarAnimationPlayer("Moved", TimeSpan.FromSeconds(1),
+                new List<Keyframe> { new Keyframe(0, TimeSpan.Zero, raised) }, new List<ExpressionKeyframe>());
+            var blended = new AvatarBlendedAnimation(still);
+
+            blended.Play(moved);
+            moved.Update(TimeSpan.FromSeconds(0.1), true);
+            Assert.InRange(blended.BoneTransforms[0].Translation.Y, 0.3f, 0.5f);
+            moved.Update(TimeSpan.FromSeconds(0.2), true);
+            Assert.Equal(raised, blended.BoneTransforms[0]);
+            moved.Update(TimeSpan.FromSeconds(0.8), true);
+            Assert.Equal(raised, blended.BoneTransforms[0]);
         }
     }
 }

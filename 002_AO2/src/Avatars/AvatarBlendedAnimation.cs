@@ -7,7 +7,7 @@ namespace AO2.Avatars
 {
     /// <summary>
     /// Plays one avatar animation; Play switches to another, blending from the pose shown at that
-    /// moment into the new animation over a quarter of a second.
+    /// moment into the new animation over the first quarter of a second of its own clock.
     /// </summary>
     class AvatarBlendedAnimation
     {
@@ -41,23 +41,23 @@ namespace AO2.Avatars
         }
 
         /// <summary>
-        /// Advances the playing animation and the blend.
+        /// Advances the playing animation, and with its clock the blend.
         /// </summary>
         public void Update(TimeSpan elapsedTime, bool loop)
         {
             current.Update(elapsedTime, loop);
-            if (blendElapsed < BlendTime)
-                blendElapsed += elapsedTime;
         }
 
         /// <summary>
         /// The bones' local transforms: the playing animation's, lerped from the earlier pose while
-        /// the blend lasts.
+        /// the blend lasts. Once done the blend stays done, though a looping clock wraps.
         /// </summary>
         public ReadOnlyCollection<Matrix> BoneTransforms
         {
             get
             {
+                if (blendElapsed < BlendTime && current.CurrentPosition > blendElapsed)
+                    blendElapsed = current.CurrentPosition;
                 ReadOnlyCollection<Matrix> to = current.BoneTransforms;
                 float amount = Math.Min(1f, (float)(blendElapsed.TotalSeconds / BlendTime.TotalSeconds));
                 for (int i = 0; i < blended.Length; i++)
