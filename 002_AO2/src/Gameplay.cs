@@ -17,9 +17,6 @@ using AO2.Items;
 using AO2.Menu;
 using AO2.Particles;
 
-// The tests drive the game through its own (internal) classes.
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("AO2.Tests")]
-
 namespace AO2
 {
     /// <summary>

@@ -1,5 +1,5 @@
-// Stand-in for the avatar keyframe library's player (CustomAvatarAnimation): plays bone and expression
-// keyframes as an IAvatarAnimation over the avatar's 71 bones.
+// Stand-in for the avatar keyframe library's player (CustomAvatarAnimation): plays the bone keyframes
+// as an IAvatarAnimation over the avatar's 71 bones.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -14,23 +14,17 @@ namespace CustomAvatarAnimation
         const int BoneCount = 71;
 
         readonly List<Keyframe> keyframes;
-        readonly List<ExpressionKeyframe> expressionKeyframes;
         readonly Matrix[] boneTransforms = new Matrix[BoneCount];
         TimeSpan currentPosition;
-        int nextKeyframe, nextExpressionKeyframe;
-        AvatarExpression expression;
+        int nextKeyframe;
 
-        public string Name { get; }
         public TimeSpan Length { get; }
         public ReadOnlyCollection<Matrix> BoneTransforms { get; }
-        public AvatarExpression Expression => expression;
 
         public CustomAvatarAnimationPlayer(string name, TimeSpan length, List<Keyframe> keyframes, List<ExpressionKeyframe> expressionKeyframes)
         {
-            Name = name;
             Length = length;
             this.keyframes = keyframes;
-            this.expressionKeyframes = expressionKeyframes;
             BoneTransforms = new ReadOnlyCollection<Matrix>(boneTransforms);
             Restart();
             Apply();
@@ -62,8 +56,7 @@ namespace CustomAvatarAnimation
         void Restart()
         {
             for (int i = 0; i < BoneCount; i++) { boneTransforms[i] = Matrix.Identity; }
-            expression = new AvatarExpression();
-            nextKeyframe = nextExpressionKeyframe = 0;
+            nextKeyframe = 0;
         }
 
         void Apply()
@@ -71,10 +64,6 @@ namespace CustomAvatarAnimation
             for (; nextKeyframe < keyframes.Count && keyframes[nextKeyframe].Time <= currentPosition; nextKeyframe++)
             {
                 boneTransforms[keyframes[nextKeyframe].Bone] = keyframes[nextKeyframe].Transform;
-            }
-            for (; nextExpressionKeyframe < expressionKeyframes.Count && expressionKeyframes[nextExpressionKeyframe].Time <= currentPosition; nextExpressionKeyframe++)
-            {
-                expression = expressionKeyframes[nextExpressionKeyframe].Expression;
             }
         }
     }

@@ -54,20 +54,15 @@ namespace Microsoft.Xna.Framework.GamerServices
 
     public enum AvatarRendererState { Ready, Unavailable }
 
-    /// <summary>The skeleton's named bones; each parent comes before its children.</summary>
-    public enum AvatarBone
-    {
-        Root, BackLower, LegLeftUpper, LegRightUpper, BackUpper, KneeLeft, KneeRight, Neck, CollarLeft, CollarRight,
-        AnkleLeft, AnkleRight, Head, ShoulderLeft, ShoulderRight, ToeLeft, ToeRight, ElbowLeft, ElbowRight,
-        WristLeft, WristRight, SpecialRight = 42, SpecialLeft = 48, PropRight = 54, PropLeft = 60
-    }
+    /// <summary>The skeleton's named bones, by their index in it.</summary>
+    public enum AvatarBone { BackUpper = 4 }
 
     /// <summary>A renderer stand-in: keeps the matrices and the skeleton, draws nothing.</summary>
     public class AvatarRenderer : IDisposable
     {
         public const int BoneCount = 71;
 
-        // 0-20 body (AvatarBone), 21-36 face on the head, then the hands level by level: the five
+        // 0-20 body (4 the upper back), 21-36 face on the head, then the hands level by level: the five
         // fingers and the special bone of the right hand, then the left (37-48), their second joints
         // and the prop bones (49-60), the fingers' third joints (61-70).
         static readonly int[] parents =
@@ -133,7 +128,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         public ReadOnlyCollection<Matrix> BoneTransforms { get; }
-        public AvatarExpression Expression => new AvatarExpression();
         public TimeSpan Length { get; } = TimeSpan.FromSeconds(3);
 
         public TimeSpan CurrentPosition

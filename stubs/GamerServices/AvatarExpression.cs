@@ -5,11 +5,11 @@ using System.Collections.ObjectModel;
 
 namespace Microsoft.Xna.Framework.GamerServices
 {
-    public enum AvatarEye { Neutral, Angry, Blink, Confused, Happy, Laughing, Sad, Surprised }
+    public enum AvatarEye { Blink, Happy, Surprised }
 
-    public enum AvatarEyebrow { Neutral, Angry, Confused, Happy, Sad, Surprised }
+    public enum AvatarEyebrow { }
 
-    public enum AvatarMouth { Neutral, Angry, Confused, Happy, Laughing, Sad, Surprised, PhoneticAi, PhoneticDth, PhoneticEe, PhoneticFv, PhoneticL, PhoneticO, PhoneticW }
+    public enum AvatarMouth { Neutral, PhoneticAi, PhoneticDth, PhoneticEe, PhoneticFv, PhoneticL, PhoneticO, PhoneticW }
 
     public struct AvatarExpression
     {
@@ -24,7 +24,6 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
         ReadOnlyCollection<Matrix> BoneTransforms { get; }
         TimeSpan CurrentPosition { get; set; }
-        AvatarExpression Expression { get; }
         TimeSpan Length { get; }
         void Update(TimeSpan elapsedAnimationTime, bool loop);
     }

@@ -1,5 +1,5 @@
-// Stand-in for the studio engine's input tracker (LGSE.Globals.InputState): current and last pad and
-// keyboard states of four players; the keyboard stands in for player one's pad when none is connected.
+// Stand-in for the studio engine's input tracker (LGSE.Globals.InputState): current and last pad states
+// and current keyboard states of four players; the keyboard stands in for player one's pad when none is connected.
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
@@ -10,7 +10,6 @@ namespace LGSE.Globals
         public static readonly GamePadState[] CurrentGamePadStates = new GamePadState[4];
         public static readonly GamePadState[] LastGamePadStates = new GamePadState[4];
         public static readonly KeyboardState[] CurrentKeyboardStates = new KeyboardState[4];
-        public static readonly KeyboardState[] LastKeyboardStates = new KeyboardState[4];
         /// <summary>Where the keyboard is read; a test may press keys through it.</summary>
         internal static System.Func<KeyboardState> ReadKeyboard = Keyboard.GetState;
 
@@ -19,7 +18,6 @@ namespace LGSE.Globals
             for (int i = 0; i < 4; i++)
             {
                 LastGamePadStates[i] = CurrentGamePadStates[i];
-                LastKeyboardStates[i] = CurrentKeyboardStates[i];
                 CurrentGamePadStates[i] = GamePad.GetState((PlayerIndex)i);
             }
             CurrentKeyboardStates[0] = ReadKeyboard();

@@ -81,14 +81,12 @@ namespace LGSE.MessageBoxes
     {
         public readonly string Title;
         public readonly string Text;
-        public readonly MessageBoxButtons Buttons;
         public readonly Color Color;
 
         public MessageBox(string title, string text, MessageBoxButtons buttons, Color color)
         {
             Title = title;
             Text = text;
-            Buttons = buttons;
             Color = color;
         }
     }

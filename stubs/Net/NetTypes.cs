@@ -5,13 +5,11 @@ using System.Collections.ObjectModel;
 
 namespace Microsoft.Xna.Framework.Net
 {
-    public enum NetworkSessionType { Local, SystemLink, PlayerMatch, Ranked }
-    public enum NetworkSessionState { Creating, Lobby, Playing, Ended }
-    public enum NetworkSessionEndReason { ClientSignedOut, HostEndedSession, RemovedByHost, Disconnected }
+    public enum NetworkSessionType { PlayerMatch, Ranked }
+    public enum NetworkSessionState { Lobby, Ended }
 
-    /// <summary>Every message travels reliably and in order over TCP, whatever is asked.</summary>
-    [Flags]
-    public enum SendDataOptions { None = 0, Reliable = 1, InOrder = 2, ReliableInOrder = 3, Chat = 4 }
+    /// <summary>Every message travels reliably and in order over TCP.</summary>
+    public enum SendDataOptions { Reliable }
 
     /// <summary>Eight optional numbers; Find matches sessions whose properties are equal to the search's.</summary>
     public sealed class NetworkSessionProperties
@@ -53,14 +51,10 @@ namespace Microsoft.Xna.Framework.Net
         public NetworkGamer Gamer { get; } = gamer;
     }
 
-    public sealed class NetworkSessionEndedEventArgs(NetworkSessionEndReason endReason) : EventArgs
-    {
-        public NetworkSessionEndReason EndReason { get; } = endReason;
-    }
+    public sealed class NetworkSessionEndedEventArgs : EventArgs { }
 
-    public sealed class HostChangedEventArgs(NetworkGamer oldHost, NetworkGamer newHost) : EventArgs
+    public sealed class HostChangedEventArgs(NetworkGamer newHost) : EventArgs
     {
-        public NetworkGamer OldHost { get; } = oldHost;
         public NetworkGamer NewHost { get; } = newHost;
     }
 }

@@ -263,7 +263,7 @@ namespace Microsoft.Xna.Framework.Net
             if (listener == null)
             {
                 SessionState = NetworkSessionState.Ended;
-                SessionEnded?.Invoke(this, new NetworkSessionEndedEventArgs(NetworkSessionEndReason.HostEndedSession));
+                SessionEnded?.Invoke(this, new NetworkSessionEndedEventArgs());
             }
             else if (links.Remove(link))
             {
