@@ -122,7 +122,7 @@ namespace AO2.Avatars
 
             TimeSpan elapsedTime = new TimeSpan(gameTime.ElapsedGameTime.Ticks);
 
-            animations[(int)AnimationType.StrafeLeft].Update(elapsedTime, true);
+            animations[(int)legAnim].Update(elapsedTime, true);
 
             
             // Bone positions and facial expressions are updated only once the renderer reports
