@@ -108,6 +108,7 @@ namespace AO2.Tests
         public void Shield_guy_loses_his_shield_on_the_fourth_hit_and_falls_on_the_fifth()
         {
             ShieldGuy shieldGuy = Place<ShieldGuy>(0, -10);
+            float originalSpeed = shieldGuy.OriginalSpeed;
             Step();
             for (int i = 0; i < 3; i++)
                 Assert.Same(shieldGuy, gameplay.player.Fire(gameplay.enemies));
@@ -123,6 +124,8 @@ namespace AO2.Tests
             Assert.True(shieldGuy.isDead);
             Assert.Equal(25, gameplay.player.Score);
             Assert.Equal(25, shieldGuy.Points);
+            // The broken shield's speed-up ends with that life.
+            Assert.Equal(originalSpeed, shieldGuy.OriginalSpeed);
         }
 
         [Fact]
@@ -181,6 +184,7 @@ namespace AO2.Tests
         [Fact]
         public void Fallen_fence_records_the_score_and_wave_and_fades_to_the_menu_once()
         {
+            Main.LeaderboardLive.Scoreboard.AddScore(Gamer.SignedInGamers[PlayerIndex.One].Gamertag, 1, 2);
             gameplay.player.Score = 987654;
             gameplay.Wave = 7;
             gameplay.FenceHealth = 0.5f;
@@ -189,7 +193,7 @@ namespace AO2.Tests
 
             string gamertag = Gamer.SignedInGamers[PlayerIndex.One].Gamertag;
             var scoreboard = Main.LeaderboardLive.Scoreboard;
-            Assert.Contains(scoreboard.LeaderboardScores, s => s.GamerTag == gamertag && s.Score == 987654);
+            Assert.Contains(scoreboard.LeaderboardScores, s => s.GamerTag == gamertag && s.Score == 987654 && s.Wave == 7);
             Assert.Contains(scoreboard.SessionBest, s => s.GamerTag == gamertag && s.Score == 987654);
             Assert.Equal(987654, scoreboard.PersonalBest.Score);
             Assert.Equal(7, scoreboard.PersonalBest.Wave);

@@ -101,11 +101,33 @@ namespace AO2.Tests
         {
             var (host, joiner) = Pair();
 
+            // A score still on its way when the joiner leaves is dropped by the host.
+            joiner.SendMyNewScore(Gamer.SignedInGamers[PlayerIndex.One], 500, 4);
             joiner.LeaveSession();
+            Thread.Sleep(300);
 
             Pump(() => left.Contains("Joiner"));
             Assert.Empty(host.NetworkSession.RemoteGamers);
             Assert.Equal(NetworkSessionState.Lobby, host.NetworkSession.SessionState);
+        }
+
+        [Fact]
+        public void A_failed_join_tries_the_next_session_found()
+        {
+            LIVE gone = SignIn("Gone", 900);
+            gone.CreateSession();
+            Pump(() => gone.NetworkSession != null);
+            LIVE host = SignIn("Hostess", 800);
+            host.CreateSession();
+            Pump(() => host.NetworkSession != null);
+
+            LIVE joiner = SignIn("Joiner", 300);
+            joiner.FindLeaderboardSession();
+            Thread.Sleep(1000);
+            gone.LeaveSession();
+
+            Pump(() => joiner.NetworkSession != null);
+            Assert.Equal("Hostess", joiner.NetworkSession.Host.Gamertag);
         }
 
         [Fact]

@@ -287,8 +287,8 @@ namespace AO2
                 iAnim++; //go to next animation in the list
 
                 int lastAnim = this.animations.Count - 1;
-                // As above, the guard is never true, so lastAnim is always Count - 1.
-                if (this.animations.Count < iAnim && this.animations[iAnim].AnimCurve == AnimCurve.Curve)
+                // A Curve needs the animation after it, so a Curve at the end of the list is not played.
+                if (iAnim < this.animations.Count && this.animations[iAnim].AnimCurve == AnimCurve.Curve)
                     lastAnim--;
 
                 if (iAnim > lastAnim) //we are done
@@ -319,8 +319,8 @@ namespace AO2
                         return;                   // stop updating studio
                 }
                 // The leftover time past AnimTime is dropped, so each animation starts exactly at
-                // 0.
-                elapsedTime = 0.0f;                // restart the animation
+                // 0, or at its end when the studio has turned to play backward.
+                elapsedTime = loopForward ? 0.0f : animations[iAnim].AnimTime; // restart the animation
             }
 			
 			// Fraction of the current animation done, from 0 to 1. For example, 0.5 s into a 2 s
@@ -378,8 +378,7 @@ namespace AO2
                 case AnimCurve.Curve:
                     transitionOffset = MathHelper.SmoothStep(0.0f,1.0f,elapsedTime/animations[iAnim].AnimTime);
                     // Catmull-Rom needs a neighbour on each side, the previous start and the next
-                    // end. A Curve cannot be the first or last animation without indexing out of
-                    // range.
+                    // end. A Curve cannot be the first animation without indexing out of range.
                     Position.X = MathHelper.CatmullRom(animations[iAnim-1].StartPosition.X, animations[iAnim].StartPosition.X
                         , animations[iAnim].EndPosition.X, animations[iAnim + 1].EndPosition.X, transitionOffset);
 

@@ -25,7 +25,7 @@ namespace AO2
         private float mDeltaY;
         private float mLastMouseX;
         private float mLastMouseY;
-        private float mCameraVelocity = 15.0f;
+        private float mCameraVelocity = 0.015f; // units per millisecond
 
         /// <summary>
         /// When set, Update ignores keyboard and gamepad input, but a queued Animation still moves
@@ -312,8 +312,8 @@ namespace AO2
         /// <param name="gameTime">Time</param>
         public void Update(GameTime gameTime)
         {
-            // Movement is scaled by milliseconds, so at 60 fps (about 16.7 ms) the W key moves 15
-            // * 16.7 ≈ 250 units per frame.
+            // Movement is scaled by milliseconds, so at 60 fps (about 16.7 ms) the W key moves
+            // 0.015 * 16.7 ≈ 0.25 units per frame.
             float time = (float)gameTime.ElapsedGameTime.TotalMilliseconds;
 
             if(Animation.Count > 0)

@@ -36,8 +36,8 @@ namespace AO2
         }
 
         /// <summary>
-        /// Requests a song. If music is off, any playing cue stops at once. Asking for the pending
-        /// song again does nothing, so calling this every frame does not restart the fade.
+        /// Requests a song. If music is off, any playing cue stops at once and the request is
+        /// forgotten. Asking for the pending song again does nothing, so calling this every frame does not restart the fade.
         /// </summary>
         public void PlaySong(string songCueName, float volume)
         {
@@ -46,6 +46,7 @@ namespace AO2
                 if (CurrentSong != null)
                     if (CurrentSong.IsPlaying)
                         CurrentSong.Stop(AudioStopOptions.Immediate);
+                nextSong = ""; // so the song can be asked for again once music is back on
                 return;
             }
 

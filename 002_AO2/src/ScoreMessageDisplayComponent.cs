@@ -185,7 +185,7 @@ namespace AO2
                     // A new message starts at the slot after the last one, then slides up as
                     // earlier ones leave.
                     float position = messages.Count;
-                    messages.Add(new NotificationMessage(message, position, Color.White));
+                    messages.Add(new NotificationMessage(string.Format(message, parameters), position, Color.White));
                 }
             }
 
@@ -194,7 +194,7 @@ namespace AO2
                 lock (syncObject)
                 {
                     float position = messages.Count;
-                    messages.Add(new NotificationMessage(message, position, color));
+                    messages.Add(new NotificationMessage(string.Format(message, parameters), position, color));
                 }
             }
 

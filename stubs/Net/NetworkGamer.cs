@@ -34,12 +34,12 @@ namespace Microsoft.Xna.Framework.Net
             SignedInGamer = signedInGamer;
         }
 
-        /// <summary>Puts the oldest packet in data and says who sent it.</summary>
+        /// <summary>Puts the oldest packet in data and says who sent it: null if that gamer has since left.</summary>
         public int ReceiveData(PacketReader data, out NetworkGamer sender)
         {
             var packet = Inbox.Dequeue();
             data.Load(packet.Data);
-            sender = packet.Sender;
+            sender = packet.Sender.IsLocal || Session.RemoteGamers.Contains(packet.Sender) ? packet.Sender : null;
             return packet.Data.Length;
         }
 

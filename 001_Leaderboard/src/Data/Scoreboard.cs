@@ -69,9 +69,10 @@ namespace Leaderboard.Data
             bool sort = false;
             if (info != null)
             {
-                // Only a higher score replaces an entry; its Wave is kept from the earlier entry.
+                // Only a higher score replaces an entry, together with the wave it was reached at.
                 if (info.Score < score) {
                     info.Score = score;
+                    info.Wave = wave;
                     sort = true;
                 }
             }

@@ -112,7 +112,7 @@ namespace Leaderboard.LIVE
                 attemptId++;
                 if(AvailableSessions != null)
                 {
-                    if (AvailableSessions.Count < attemptId)
+                    if (AvailableSessions.Count <= attemptId)
                     {
                         attemptId = 0;
                         CreateSession();
@@ -210,6 +210,7 @@ namespace Leaderboard.LIVE
         void CreateSessionOperationCompleted(object sender, OperationCompletedEventArgs e)
         {
             isCreatingSession = false;
+            threads.Remove((ThreadSession)sender);
 
             try
             {
@@ -255,6 +256,7 @@ namespace Leaderboard.LIVE
         void SearchCompleted(object sender, OperationCompletedEventArgs e)
         {
             isCreatingSession = false;
+            threads.Remove((ThreadSession)sender);
 
             try
             {
@@ -284,13 +286,14 @@ namespace Leaderboard.LIVE
         void JoinSession_OperationCompleted(object sender, OperationCompletedEventArgs e)
         {
             isCreatingSession = false;
-
-            AvailableSessions.Dispose();
-            AvailableSessions = null;
+            threads.Remove((ThreadSession)sender);
 
             try
             {
                 NetworkSession = NetworkSession.EndJoin(e.AsyncResult);
+                // The found sessions are kept until a join succeeds, so a failed join can try the next.
+                AvailableSessions.Dispose();
+                AvailableSessions = null;
                 Info.Write("---> Session " + NetworkSession.Host.Gamertag + " Joined", Color.Green);
                 AddSessionEvents();
                 JoinSessionEvent(this, true);
@@ -410,7 +413,8 @@ namespace Leaderboard.LIVE
 
                 localGamer.ReceiveData(packetReader, out sender);
 
-                if (!sender.IsLocal)
+                // The sender is null when that gamer has left the session since sending.
+                if (sender != null && !sender.IsLocal)
                 {
                     networkState = (NetworkState)packetReader.ReadByte();
                     AO2.Live.LivePlayer remotePlayer = sender.Tag as AO2.Live.LivePlayer;

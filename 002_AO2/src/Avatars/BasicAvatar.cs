@@ -80,6 +80,8 @@ namespace AO2.Avatars
         public void LoadRandomAvatar()
         {
             avatarDescription = AvatarDescription.CreateRandom();
+            if (avatarRenderer != null)
+                avatarRenderer.Dispose();
             avatarRenderer = new AvatarRenderer(avatarDescription, true);
 
             // Only this path creates the animation. Update and Draw use it, so LoadRandomAvatar
@@ -187,7 +189,9 @@ namespace AO2.Avatars
                 this.avatarDescription = avatarDescription;
                 if (this.avatarDescription.IsValid)
                 {
-                    // The previous renderer is replaced here without being disposed.
+                    // The previous renderer is disposed before it is replaced.
+                    if (avatarRenderer != null)
+                        avatarRenderer.Dispose();
                     avatarRenderer = new AvatarRenderer(this.avatarDescription, true);
                 }
                 else

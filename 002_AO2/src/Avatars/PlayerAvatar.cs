@@ -103,6 +103,8 @@ namespace AO2.Avatars
         public void LoadRandomAvatar()
         {
             avatarDescription = AvatarDescription.CreateRandom();
+            if (avatarRenderer != null)
+                avatarRenderer.Dispose();
             avatarRenderer = new AvatarRenderer(avatarDescription, true);
             avatarAnimation = new AvatarAnimation(AvatarAnimationPreset.MaleIdleShiftWeight);
         }
@@ -229,6 +231,8 @@ namespace AO2.Avatars
                 if (avatarDescription.IsValid)
                 {
                     // Use the new avatar to set up the avatar renderer.
+                    if (avatarRenderer != null)
+                        avatarRenderer.Dispose();
                     avatarRenderer = new AvatarRenderer(avatarDescription, true);
                 }
                 else

@@ -332,7 +332,7 @@ namespace AO2.Enemies
                     Health = 0;
                     avatar.PlayAnimation(EnemyAvatar.AnimationType.Faint);
                     avatar.PlayUpperBodyAnimation(EnemyAvatar.AnimationType.Faint, false);
-                    OriginalSpeed = Speed;
+                    Speed = OriginalSpeed;
                     isDead = true;
                 }
                 else

@@ -74,6 +74,13 @@ namespace AO2.Menu
         /// <param name="gameTime">Time Reference</param>
         public void Update(GameTime gameTime)
         {
+            // No controlling player means the signed-in profile left.
+            if (GameHelper.ControllingPlayer == null)
+            {
+                Main.HasSignedOut = true;
+                return;
+            }
+
             // B only plays the swoosh here; leaving the menu is handled by whoever owns this
             // screen.
             if (InputState.IsNewButtonPress(Buttons.B, GameHelper.ControllingPlayer.Value))
