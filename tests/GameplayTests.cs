@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using LGSE.Globals;
 using LGSE.Helpers;
@@ -102,6 +103,13 @@ namespace AO2.Tests
             Assert.False(near.isVisible);
             Assert.Equal(-38.3f, near.Position.Z);
             Assert.True(aside.isVisible);
+
+            // The finished pop-up, drawn once more, clears its points for the next hit.
+            var batch = new SpriteBatch(game.GraphicsDevice);
+            batch.Begin();
+            near.Draw2D(new GameTime(), batch);
+            batch.End();
+            Assert.Equal(0, near.Points);
         }
 
         [Fact]
