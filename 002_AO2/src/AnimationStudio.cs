@@ -190,8 +190,8 @@ namespace AO2
 			// Chains from the last animation's end point, so at least one animation must already
 			// have been added.
 			this.animations.Add(new Animate(animTime, curveType,
-				((Animate)this.animations[this.Count-1]).EndPosition, 
-				((Animate)this.animations[this.Count-1]).EndRotation, endPos, endRotation));
+				this.animations[this.Count-1].EndPosition, 
+				this.animations[this.Count-1].EndRotation, endPos, endRotation));
 		}
 
         public void Printout()
@@ -200,7 +200,7 @@ namespace AO2
             {
                 // The labels say scale and rotate, but the values printed are the start and end
                 // positions.
-                System.Diagnostics.Debug.WriteLine(i.ToString() + ": scale " + ((Animate)this.animations[i]).StartPosition.ToString() + " rotate " + ((Animate)this.animations[i]).EndPosition.ToString());
+                System.Diagnostics.Debug.WriteLine(i.ToString() + ": scale " + this.animations[i].StartPosition.ToString() + " rotate " + this.animations[i].EndPosition.ToString());
             }
         }
 
@@ -327,7 +327,7 @@ namespace AO2
 			// animation gives 0.25. An AnimTime of 0 gives infinity or NaN.
 			transitionOffset = elapsedTime / (animations[iAnim].AnimTime);
 
-            float animspeedtim = MathHelper.Lerp(0.0f, 1.0f, (float)(elapsedTime/animations[iAnim].AnimTime));
+            float linearOffset = MathHelper.Lerp(0.0f, 1.0f, elapsedTime/animations[iAnim].AnimTime);
 
             switch (animations[iAnim].AnimCurve)
             {
@@ -397,8 +397,8 @@ namespace AO2
             }
             // animSpeed is the eased fraction divided by the linear fraction, clamped to 0..1. For
             // SlowStart at 0.5 this gives 0.25 / 0.5 = 0.5.
-            if (animspeedtim > 0)
-                animSpeed = MathHelper.Lerp(0.0f, 1.0f, transitionOffset) / animspeedtim;
+            if (linearOffset > 0)
+                animSpeed = MathHelper.Lerp(0.0f, 1.0f, transitionOffset) / linearOffset;
             else
                 animSpeed = 0;
             if (animSpeed < 0)

@@ -337,10 +337,10 @@ namespace AO2
 
                 // Stick values run from -1 to 1, so a full right stick at 16.7 ms pitches about
                 // 0.017 radians per frame.
-                Pitch((float)(InputState.CurrentGamePadStates[(int)GameHelper.ControllingPlayer.Value].ThumbSticks.Right.Y * time) * 0.001f);
-                Yaw((float)-(InputState.CurrentGamePadStates[(int)GameHelper.ControllingPlayer.Value].ThumbSticks.Right.X * time) * 0.001f);
-                Walk((float)-(InputState.CurrentGamePadStates[(int)GameHelper.ControllingPlayer.Value].ThumbSticks.Left.Y * time) * 0.01f);
-                Strafe((float)(InputState.CurrentGamePadStates[(int)GameHelper.ControllingPlayer.Value].ThumbSticks.Left.X * time) * 0.01f);
+                Pitch(InputState.CurrentGamePadStates[(int)GameHelper.ControllingPlayer.Value].ThumbSticks.Right.Y * time * 0.001f);
+                Yaw(-(InputState.CurrentGamePadStates[(int)GameHelper.ControllingPlayer.Value].ThumbSticks.Right.X * time) * 0.001f);
+                Walk(-(InputState.CurrentGamePadStates[(int)GameHelper.ControllingPlayer.Value].ThumbSticks.Left.Y * time) * 0.01f);
+                Strafe(InputState.CurrentGamePadStates[(int)GameHelper.ControllingPlayer.Value].ThumbSticks.Left.X * time * 0.01f);
             }
 
             // Runs every frame, even when static or unanimated, so the frustum always matches the

@@ -149,7 +149,7 @@ namespace AO2
                         }
 
                         position.X = 67;
-                        position.Y = 125 + message.Position * font.LineSpacing * 1;
+                        position.Y = 125 + message.Position * font.LineSpacing;
 
 
                         spriteBatch.DrawString(font, message.Text, position,

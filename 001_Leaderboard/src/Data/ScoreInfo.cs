@@ -13,9 +13,9 @@ namespace Leaderboard.Data
         {
         }
 
-        public ScoreInfo(string gametag, int score, int wave)
+        public ScoreInfo(string gamertag, int score, int wave)
         {
-            this.GamerTag = gametag;
+            this.GamerTag = gamertag;
             this.Score = score;
             this.Wave = wave;
         }

@@ -338,8 +338,7 @@ namespace Leaderboard.LIVE
 
             Info.Write(e.Gamer.Gamertag + " joined session");
 
-            AO2.Live.LivePlayer LPlayer = new AO2.Live.LivePlayer();
-            e.Gamer.Tag = LPlayer;
+            e.Gamer.Tag = new AO2.Live.LivePlayer();
 
             foreach (LocalNetworkGamer local in NetworkSession.LocalGamers)
             {

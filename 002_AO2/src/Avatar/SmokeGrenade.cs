@@ -165,7 +165,7 @@ namespace AO2.Avatar
             Position += velocity * (timePassed.ElapsedGameTime.Milliseconds / 90f);
             if (isHit)
             {
-                Position.Y -= (0.5f * 9.8f) * totalTimePassed * totalTimePassed; 
+                Position.Y -= (0.5f * GRAVITY) * totalTimePassed * totalTimePassed; 
             }
             else
             {

@@ -143,15 +143,15 @@ namespace AO2.Avatars
                 // Fixed at 1021 bytes. A file with more lines throws IndexOutOfRange, and a line
                 // that is not 0..255 throws from Convert.ToByte.
                 byte[] Description = new byte[1021];
-                System.IO.StreamReader f = null;
+                System.IO.StreamReader reader = null;
                 string curValue;
                 try
                 {
                     int i = 0;
-                    f = new System.IO.StreamReader(filename);
-                    while ((curValue = f.ReadLine()) != null)
+                    reader = new System.IO.StreamReader(filename);
+                    while ((curValue = reader.ReadLine()) != null)
                     {
-                        Description[i] = (Convert.ToByte(curValue));
+                        Description[i] = Convert.ToByte(curValue);
                         i++;
                     }
                     return Description;
@@ -159,7 +159,7 @@ namespace AO2.Avatars
                 finally
                 {
                     // The reader is closed even when parsing throws.
-                    if (f != null) f.Close();
+                    if (reader != null) reader.Close();
                 }
             }
             else

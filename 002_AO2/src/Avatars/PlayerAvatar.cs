@@ -122,9 +122,7 @@ namespace AO2.Avatars
             avatarRenderer.Projection = Main.Camera.ProjectionMatrix;
             avatarRenderer.View = Main.Camera.ViewMatrix;
 
-            TimeSpan elapsedTime = new TimeSpan(gameTime.ElapsedGameTime.Ticks);
-
-            animations[(int)legAnim].Update(elapsedTime, true);
+            animations[(int)legAnim].Update(gameTime.ElapsedGameTime, true);
 
             
             // Bone positions and facial expressions are updated only once the renderer reports
@@ -135,10 +133,9 @@ namespace AO2.Avatars
                 UpdateMouth(gameTime);
             }
 
-            var controllerstates = InputState.CurrentGamePadStates;
             // A dead zone of 0.1 on the left stick's X axis. Right plays strafe right and left
             // plays strafe left. Inside the dead zone the current leg animation keeps playing.
-            if (controllerstates[(int)GameHelper.ControllingPlayer.Value].ThumbSticks.Left.X > 0.1f)
+            if (InputState.CurrentGamePadStates[(int)GameHelper.ControllingPlayer.Value].ThumbSticks.Left.X > 0.1f)
             {
                 blended.Play(animations[(int)AnimationType.StrafeRight]);
                 legAnim = AnimationType.StrafeRight;
@@ -250,18 +247,18 @@ namespace AO2.Avatars
         {
             // Seconds are summed until 0.15 has passed, so the expression is rerolled about 6.7
             // times a second.
-            mouthRandom = mouthRandom += (float)gameTime.ElapsedGameTime.TotalSeconds;
+            mouthRandom += (float)gameTime.ElapsedGameTime.TotalSeconds;
             if (mouthRandom > 0.15f)
             {
                 mouthRandom = 0;
-                int num8;
+                int roll;
                 if (CustomEyes)
                 {
                     // A 1 in 40 chance on each tick, so with 0.15 s ticks a blink comes about
                     // every 6 s on average. The eyes return to Happy on a later tick, so a blink
                     // lasts at least one tick.
-                    num8 = GameHelper.Random.Next(40);
-                    if (num8 == 7)
+                    roll = GameHelper.Random.Next(40);
+                    if (roll == 7)
                     {
                         customExpression.LeftEye = AvatarEye.Blink;
                         customExpression.RightEye = AvatarEye.Blink;
@@ -274,34 +271,34 @@ namespace AO2.Avatars
                 }
                 // Next(7) yields 0 to 6, and each value maps to one mouth shape below. The roll
                 // happens even when not talking.
-                num8 = GameHelper.Random.Next(7);
+                roll = GameHelper.Random.Next(7);
                 if (isTalking)
                 {
-                    if (num8 == 0)
+                    if (roll == 0)
                     {
                         customExpression.Mouth = AvatarMouth.PhoneticEe;
                     }
-                    if (num8 == 1)
+                    if (roll == 1)
                     {
                         customExpression.Mouth = AvatarMouth.PhoneticAi;
                     }
-                    if (num8 == 2)
+                    if (roll == 2)
                     {
                         customExpression.Mouth = AvatarMouth.PhoneticFv;
                     }
-                    if (num8 == 3)
+                    if (roll == 3)
                     {
                         customExpression.Mouth = AvatarMouth.PhoneticL;
                     }
-                    if (num8 == 4)
+                    if (roll == 4)
                     {
                         customExpression.Mouth = AvatarMouth.PhoneticW;
                     }
-                    if (num8 == 5)
+                    if (roll == 5)
                     {
                         customExpression.Mouth = AvatarMouth.PhoneticDth;
                     }
-                    if (num8 == 6)
+                    if (roll == 6)
                     {
                         customExpression.Mouth = AvatarMouth.PhoneticO;
                     }

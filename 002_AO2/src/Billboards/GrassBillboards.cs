@@ -67,12 +67,12 @@ namespace AO2.Billboards
         {
             // The left and right vertex pairs get separate grey levels between 190 and 254, which
             // shades each strip across its width.
-            int test = GameHelper.Random.Next(190, 255);
-            int test2 = GameHelper.Random.Next(190, 255);
-            particles[id].Color = new Color(test, test, test, 255);
-            particles[id + 1].Color = new Color(test, test, test, 255);
-            particles[id + 2].Color = new Color(test2, test2, test2, 255);
-            particles[id + 3].Color = new Color(test2, test2, test2, 255);
+            int leftShade = GameHelper.Random.Next(190, 255);
+            int rightShade = GameHelper.Random.Next(190, 255);
+            particles[id].Color = new Color(leftShade, leftShade, leftShade, 255);
+            particles[id + 1].Color = new Color(leftShade, leftShade, leftShade, 255);
+            particles[id + 2].Color = new Color(rightShade, rightShade, rightShade, 255);
+            particles[id + 3].Color = new Color(rightShade, rightShade, rightShade, 255);
 
             particles[id].Position = position + new Vector3(-0.5f, 1, 0);
             particles[id + 1].Position = position + new Vector3(-0.5f, 0, 0);

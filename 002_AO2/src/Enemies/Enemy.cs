@@ -70,17 +70,12 @@ namespace AO2.Enemies
             OriginalSpeed = Speed;
 
             font = content.Load<SpriteFont>("Fonts/PointsFont");
-            SoundEffect s1 = content.Load<SoundEffect>("SFX/Enemies/Hit1");
-            sfxHit = s1.CreateInstance();
+            sfxHit = content.Load<SoundEffect>("SFX/Enemies/Hit1").CreateInstance();
 
 
-            SoundEffect s2 = content.Load<SoundEffect>("SFX/Fence/Damage1");
-            SoundEffect s3 = content.Load<SoundEffect>("SFX/Fence/Damage2");
-            SoundEffect s4 = content.Load<SoundEffect>("SFX/Fence/Damage3");
-
-            sfxDamage[0] = s2.CreateInstance();
-            sfxDamage[1] = s3.CreateInstance();
-            sfxDamage[2] = s4.CreateInstance();
+            sfxDamage[0] = content.Load<SoundEffect>("SFX/Fence/Damage1").CreateInstance();
+            sfxDamage[1] = content.Load<SoundEffect>("SFX/Fence/Damage2").CreateInstance();
+            sfxDamage[2] = content.Load<SoundEffect>("SFX/Fence/Damage3").CreateInstance();
 
             base.LoadContent(content);
             isVisible = true;
@@ -247,13 +242,13 @@ namespace AO2.Enemies
 
                 // Alpha goes from 255 to 0 over the 1 s fade while the text rises 30 px. The first
                 // draw is a black shadow; the second is yellow, offset by 1 px.
-                byte a = (byte)MathHelper.Lerp(255f, 0f, fadeScoreUp.TransitionPosition);
+                byte alpha = (byte)MathHelper.Lerp(255f, 0f, fadeScoreUp.TransitionPosition);
 
                 spriteBatch.DrawString(font, strPoints, new Vector2(widthHeight.X - (font.MeasureString(strPoints).X / 2), widthHeight.Y - 50f - fadeScoreUp.TransitionPosition * 30f),
-                           new Color(0, 0, 0, (int)a));
+                           new Color(0, 0, 0, (int)alpha));
 
                 spriteBatch.DrawString(font, strPoints, new Vector2(widthHeight.X - (font.MeasureString(strPoints).X / 2), widthHeight.Y - 50f - fadeScoreUp.TransitionPosition * 30f) + new Vector2(1f),
-                           new Color(255, 230, 5, (int)a));
+                           new Color(255, 230, 5, (int)alpha));
 
                 // When the pop-up finishes, Points is cleared so the next hit shows only its own
                 // value.

@@ -51,11 +51,11 @@ namespace AO2.Items
         }
 
         /// <summary>
-        /// As above, with the model's own bone x as the grip that sits on the given bone.
+        /// As above, with the model's own bone gripBone as the grip that sits on the given bone.
         /// </summary>
-        public void DrawModelAttachedToBone(Matrix bone, int x)
+        public void DrawModelAttachedToBone(Matrix bone, int gripBone)
         {
-            DrawModel(Matrix.Invert(transforms[x]), World * bone);
+            DrawModel(Matrix.Invert(transforms[gripBone]), World * bone);
         }
 
         void DrawModel(Matrix grip, Matrix world)

@@ -6,6 +6,7 @@ namespace AO2.Menu
     using Avatars;
     using Avatar;
     using Items;
+    using LGSE.Forms;
     using LGSE.Helpers;
 
     class Size
@@ -100,12 +101,12 @@ namespace AO2.Menu
 
             // Additive blending makes the smudge overlay lighten the scene, never darken it.
             spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, BlendState.Additive);
-            spriteBatch.Draw(overlay, new Rectangle(0, 0, 1280, 720), Color.White*1.0f);
+            spriteBatch.Draw(overlay, new Rectangle(0, 0, ScreenSize.Width, ScreenSize.Height), Color.White);
             spriteBatch.End();
 
             // Drawn last so the dark edges frame every layer.
             spriteBatch.Begin();
-            spriteBatch.Draw(darkEdges, new Rectangle(0, 0, 1280, 720), Color.White);
+            spriteBatch.Draw(darkEdges, new Rectangle(0, 0, ScreenSize.Width, ScreenSize.Height), Color.White);
             spriteBatch.End();
 
 
@@ -129,7 +130,7 @@ namespace AO2.Menu
 
             // Tiles are laid until the 1280-pixel screen width is covered: from -88 that is -88,
             // 424 and 936.
-            for (int i = (int)x; i < 1280; i += texture.Width)
+            for (int i = (int)x; i < ScreenSize.Width; i += texture.Width)
                 spriteBatch.Draw(texture, new Vector2(i, scrollOffset.Y), new Color(255, 255, 255, 220));
         }
 
